@@ -1,0 +1,8 @@
+public enum RendererAnchorType
+{
+	LEFT,
+	RIGHT,
+	TOP,
+	BOTTOM,
+	CENTER
+}
