@@ -31,6 +31,32 @@ public static class Program
 		Records();
 		ChangeNotification();
 		WeightedRandom();
+		PatternMesh();
+		ShaderProperties();
+		Layout();
+		LayerSorting();
+		Spline();
+		Lifetime();
+	}
+
+	// A GameObject that wakes on Load, after its fields are set, as Unity loads a scene.
+	static GameObject Create(string name, Transform parent = null)
+	{
+		var go = new GameObject(name);
+		go.SetActive(false);
+		go.transform.SetParent(parent, false);
+		return go;
+	}
+
+	static T Load<T>(T component) where T : Component
+	{
+		component.gameObject.SetActive(true);
+		return component;
+	}
+
+	static string Join<T>(IEnumerable<T> items)
+	{
+		return string.Join(", ", items);
 	}
 
 	static void EncryptedValues()
@@ -96,5 +122,158 @@ public static class Program
 		}
 		Console.WriteLine("4. RandomUtility.SelectIndex over weights [2,0,6], 8000 draws: [{0}]; all-zero weights give {1}",
 			string.Join(",", counts), RandomUtility.SelectIndex(new[] { 0f, 0f }));
+	}
+
+	static void PatternMesh()
+	{
+		var pattern = Create("Floor").AddComponent<PatternRenderer>();
+		pattern.repeat = new Vector2(2.5f, 2f);
+		pattern.tileSize = new Vector2(1f, 1f);
+		Load(pattern);
+		var mesh = pattern.GetComponent<MeshFilter>().sharedMesh;
+		var line = string.Format("5. Pattern mesh: 2.5 x 2 tiles of 1 x 1 -> {0} vertices, {1} triangles, size {2}, last tile uv.x {3}",
+			mesh.vertices.Length, mesh.triangles.Length / 3, mesh.bounds.size, mesh.uv[mesh.uv.Length - 1].x);
+		pattern.repeat = new Vector2(4f, 1f);
+		pattern.UpdateMesh();
+		var points = new List<Vector3> { Vector3.zero, new Vector3(0.05f, 0f, 0f) };
+		QuadManipulation.WeldVertices(ref points);
+		var texture = ScriptableObject.CreateInstance<ScalableTexture>();
+		texture.textureWidth = 256;
+		texture.textureHeight = 128;
+		Console.WriteLine("{0}; after UpdateMesh at 4 x 1: {1} vertices; welded {2}; MeshTextureScale {3}",
+			line, mesh.vertices.Length, Join(points), texture.MeshTextureScale);
+	}
+
+	static void ShaderProperties()
+	{
+		var shader = Shader.Find("Sprites/Default");
+		var go = Create("HealthBar");
+		var renderer = go.AddComponent<MeshRenderer>();
+		var gauge = go.AddComponent<RendererGauge>();
+		gauge.progress = 0.8f;
+		var cutoff = go.AddComponent<RendererCutoff>();
+		cutoff.cutoff = 0.4f;
+		var selector = go.AddComponent<MaterialSelector>();
+		selector.materials = new[] { new Material(shader) { name = "full" }, new Material(shader) { name = "empty" } };
+		Load(gauge);
+		gauge.progress = 0.3f;
+		Engine.Step(0.02f);
+		selector.SetImage(1);
+		selector.SetImage(5);
+		var block = new MaterialPropertyBlock();
+		renderer.GetPropertyBlock(block);
+		var setter = Create("Rock");
+		var setterRenderer = setter.AddComponent<MeshRenderer>();
+		var setterComponent = setter.AddComponent<MaterialSetter>();
+		typeof(MaterialSetter).GetField("materialOnAwake", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(setterComponent, new Material(shader) { name = "rock" });
+		Load(setterComponent);
+		var tint = new GameObject("Tint").AddComponent<MaterialColorRenderer>();
+		tint.material = new Material(shader);
+		tint.OnColorUpdate(new Color(1f, 0.5f, 0f));
+		var icon = Create("Icon").AddComponent<PlatformSpriteSelector>();
+		icon.android = Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), Vector2.one * 0.5f);
+		icon.android.name = "android_icon";
+		Load(icon);
+		Console.WriteLine("6. Shader properties: _Progress {0}, _Cutoff {1}; material '{2}' after SetImage(1) and (5); MaterialSetter '{3}' shadows {4}; tint {5}; sprite '{6}'",
+			block.GetFloat(Shader.PropertyToID("_Progress")), block.GetFloat(Shader.PropertyToID("_Cutoff")), renderer.sharedMaterial.name,
+			setterRenderer.sharedMaterial.name, setterRenderer.shadowCastingMode, tint.material.color, icon.GetComponent<SpriteRenderer>().sprite.name);
+	}
+
+	static void Layout()
+	{
+		var grid = Create("Inventory").AddComponent<GridLayout>();
+		for (var i = 0; i < 6; i++)
+		{
+			Create("Slot" + i, grid.transform);
+		}
+		grid.cols = 3;
+		grid.rows = 2;
+		grid.padding = new Vector2(1.5f, 1f);
+		grid.alterLines = true;
+		Load(grid).DoEditorAction();
+		var slots = Enumerable.Range(0, 6).Select(i => (Vector2)grid.transform.GetChild(i).localPosition);
+		var panel = Create("Panel").AddComponent<SpriteRenderer>();
+		panel.sprite = Sprite.Create(new Texture2D(300, 100), new Rect(0, 0, 300, 100), Vector2.one * 0.5f);
+		panel.transform.position = new Vector3(2f, 1f, 0f);
+		var badge = Create("Badge").AddComponent<RendererAnchor>();
+		badge.target = panel;
+		badge.anchorType = RendererAnchorType.RIGHT;
+		badge.addPosition = new Vector3(0.2f, 0f, 0f);
+		var label = Create("Label", panel.transform).AddComponent<RendererAligner>();
+		label.gameObject.AddComponent<SpriteRenderer>().sprite = Sprite.Create(new Texture2D(120, 40), new Rect(0, 0, 120, 40), Vector2.one * 0.5f);
+		Load(panel);
+		Load(badge);
+		Load(label);
+		Engine.Step(0.02f);
+		Console.WriteLine("7. Layout: grid {0}; badge anchored at {1}; aligned label at local {2}",
+			Join(slots), badge.transform.position, label.transform.localPosition);
+	}
+
+	static void LayerSorting()
+	{
+		var camera = Create("Main Camera").AddComponent<RenderLayerSorter>();
+		camera.transform.position = new Vector3(0f, 10f, -10f);
+		Load(camera);
+		var names = new[] { "Tree", "Player", "House", "Rock" };
+		var depths = new[] { 4f, 1f, 9f, -3f };
+		var renderers = new List<SpriteRenderer>();
+		for (var i = 0; i < names.Length; i++)
+		{
+			var go = Create(names[i]);
+			go.transform.position = new Vector3(i, 0f, depths[i]);
+			renderers.Add(go.AddComponent<SpriteRenderer>());
+			Load(go.AddComponent<RenderLayerSortable>());
+		}
+		Engine.Step(0.02f);
+		var first = Join(renderers.Select(r => r.name + "=" + r.sortingOrder));
+		renderers[1].transform.position = new Vector3(1f, 0f, 12f);
+		Engine.Step(0.02f);
+		Console.WriteLine("8. Layer sorting: {0}; after Player walks to z 12: {1}", first, Join(renderers.Select(r => r.name + "=" + r.sortingOrder)));
+	}
+
+	static void Spline()
+	{
+		var root = new GameObject("Track");
+		root.transform.position = new Vector3(0f, 0f, 5f);
+		var path = Create("Path", root.transform).AddComponent<SplinePath>();
+		for (var i = 0; i < 16; i++)
+		{
+			Create("Point" + i, path.transform).transform.localPosition = new Vector3(i, (float)Math.Sin(i * 0.5f), 0f);
+		}
+		Load(path);
+		Engine.Step(0.02f);
+		path.Test();
+		Console.WriteLine("9. Spline path: 16 points; world position at 0, 0.5, 1: {0}; progress of Point2 {1:F3}, Point8 {2:F3}",
+			Join(new[] { 0f, 0.5f, 1f }.Select(path.ComputeWorldPosition)), path.ComputeProgressOf(path.transform.GetChild(2)), path.ComputeProgressOf(path.transform.GetChild(8)));
+	}
+
+	class AudioManager : SingletonBehaviour<AudioManager>
+	{
+		public static string events = "";
+
+		protected override void OnInit()
+		{
+			events += "init ";
+		}
+
+		protected override void OnFinalize()
+		{
+			events += "finalize";
+		}
+	}
+
+	static void Lifetime()
+	{
+		var first = Create("Managers").AddComponent<PermanentObject>();
+		first.permanentKey = "managers";
+		Load(first);
+		var second = Create("Managers (second scene)").AddComponent<PermanentObject>();
+		second.permanentKey = "managers";
+		Load(second);
+		var manager = Load(Create("Audio").AddComponent<AudioManager>());
+		var found = AudioManager.instance == manager;
+		UnityEngine.Object.Destroy(manager.gameObject);
+		Console.WriteLine("10. Object lifetime: first 'managers' alive {0}, second alive {1}; singleton found {2}, {3}; instance after destroy: {4}",
+			first != null, second != null, found, AudioManager.events.Trim(), AudioManager.instance == null ? "null" : "kept");
 	}
 }

@@ -156,7 +156,7 @@ public class SplinePath : TestBehaviour {
 	{
 		int segmentIndex = pointIndex * SplinePath.segments;
 		float d = -0f;
-		for (int i = 0; i <= segmentIndex; ++i) {
+		for (int i = 0; i <= segmentIndex && i < this.distances_.Count; ++i) {
 			d += this.distances_[i];
 		}
 		return d / this.totalDistance_;
