@@ -37,6 +37,7 @@ public static class Program
 		LayerSorting();
 		Spline();
 		Lifetime();
+		Sound();
 	}
 
 	// A GameObject that wakes on Load, after its fields are set, as Unity loads a scene.
@@ -275,5 +276,50 @@ public static class Program
 		UnityEngine.Object.Destroy(manager.gameObject);
 		Console.WriteLine("10. Object lifetime: first 'managers' alive {0}, second alive {1}; singleton found {2}, {3}; instance after destroy: {4}",
 			first != null, second != null, found, AudioManager.events.Trim(), AudioManager.instance == null ? "null" : "kept");
+	}
+
+	static void Sound()
+	{
+		var collection = Create("Sounds").AddComponent<SoundCollection>();
+		collection.sounds = new[]
+		{
+			new SoundPack { name = "coin", clips = new[] { new SoundInfo { clip = AudioClip.Create("coin", 11025, 1, 44100, false), defaultVolume = 0.7f } } },
+			new SoundPack { name = "field", clips = new[] { new SoundInfo { clip = AudioClip.Create("field", 44100 * 60, 2, 44100, false), defaultVolume = 0.6f } } },
+			new SoundPack { name = "battle", clips = new[] { new SoundInfo { clip = AudioClip.Create("battle", 44100 * 60, 2, 44100, false) } } }
+		};
+		Load(collection);
+		var player = Create("SoundPlayer").AddComponent<SoundPlayer>();
+		player.soundCollection = collection;
+		player.playerCount = 2;
+		Load(player);
+		var coin = SoundPlayer.PlayAndGetSource("coin");
+		var loop = SoundPlayer.PlayAndGetSource("coin", 0.2f, 1f, true);
+		var full = SoundPlayer.PlayAndGetSource("coin").GetType().Name;
+		Engine.Step(0.3f);
+		var after = string.Format("{0}/{1}", coin.IsPlaying, loop.IsPlaying);
+		player.StopAll();
+		Console.WriteLine("11. Sound effects: coin (0.25 s) and a looped coin playing; a third with 2 sources gives {0}; after 0.3 s playing {1}; after StopAll {2}; unknown name gives {3}",
+			full, after, loop.IsPlaying, SoundPlayer.PlayAndGetSource("missing").GetType().Name);
+
+		var bgm = Create("BGM").AddComponent<BGMPlayer>();
+		bgm.soundCollection = collection;
+		bgm.crossFadeTime = 2f;
+		Load(bgm);
+		bgm.Play("field");
+		Engine.Step(3f);
+		bgm.Play("battle", 0.9f);
+		var volumes = new List<string>();
+		var playingSource = typeof(BGMPlayer).GetField("playingAudioSource_", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+		for (var i = 0; i < 5; i++)
+		{
+			Engine.Step(0.5f);
+			volumes.Add(((AudioSource)playingSource.GetValue(bgm)).volume.ToString("F2"));
+		}
+		var playing = bgm.PlayingBGMName;
+		bgm.Stop();
+		var stopped = bgm.PlayingBGMName ?? "nothing";
+		bgm.ReplayLast();
+		Console.WriteLine("12. Music: field then battle cross-fading over 2 s, battle volume every 0.5 s [{0}]; playing {1}; after Stop {2}; ReplayLast plays {3}",
+			string.Join(", ", volumes), playing, stopped, bgm.PlayingBGMName);
 	}
 }
