@@ -38,6 +38,7 @@ public static class Program
 		Spline();
 		Lifetime();
 		Sound();
+		Flip();
 	}
 
 	// A GameObject that wakes on Load, after its fields are set, as Unity loads a scene.
@@ -321,5 +322,27 @@ public static class Program
 		bgm.ReplayLast();
 		Console.WriteLine("12. Music: field then battle cross-fading over 2 s, battle volume every 0.5 s [{0}]; playing {1}; after Stop {2}; ReplayLast plays {3}",
 			string.Join(", ", volumes), playing, stopped, bgm.PlayingBGMName);
+	}
+
+	static void Flip()
+	{
+		var flip = Create("Menu").AddComponent<PositionFlip>();
+		flip.transform.localPosition = new Vector3(0f, 3f, 0f);
+		flip.duration = 0.5f;
+		flip.deltaLocalPos = new Vector3(0f, 4f, 0f);
+		Load(flip).Hide();
+		var heights = new List<string>();
+		for (var i = 0; i < 6; i++)
+		{
+			Engine.Step(0.1f);
+			heights.Add(flip.transform.localPosition.y.ToString("F2"));
+		}
+		flip.Show();
+		Engine.Step(0.1f);
+		var shown = flip.transform.localPosition.y;
+		flip.Hide(false);
+		Engine.Step(0.5f);
+		Console.WriteLine("13. Position flip: Hide() over 0.5 s, y every 0.1 s [{0}]; Show() then at once Hide(false): y {1:F2} -> {2:F2}",
+			string.Join(", ", heights), shown, flip.transform.localPosition.y);
 	}
 }
