@@ -39,6 +39,7 @@ public static class Program
 		Lifetime();
 		Sound();
 		Flip();
+		Text();
 	}
 
 	// A GameObject that wakes on Load, after its fields are set, as Unity loads a scene.
@@ -344,5 +345,37 @@ public static class Program
 		Engine.Step(0.5f);
 		Console.WriteLine("13. Position flip: Hide() over 0.5 s, y every 0.1 s [{0}]; Show() then at once Hide(false): y {1:F2} -> {2:F2}",
 			string.Join(", ", heights), shown, flip.transform.localPosition.y);
+	}
+
+	static void Text()
+	{
+		var font = new Font("Arial");
+		var title = Create("Title").AddComponent<PTextMesh>();
+		title.Font = font;
+		title.Text = "Stage 1";
+		title.CharacterSize = 0.5f;
+		Load(title);
+		var mesh = title.GetComponent<MeshFilter>().sharedMesh;
+		var first = string.Format("{0} vertices, size {1}", mesh.vertices.Length, mesh.bounds.size);
+		title.Text = "Stage 1\nclear [icon:0]";
+		var iconMaterial = typeof(PTextMesh).GetField("iconMaterial", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+		iconMaterial.SetValue(title, new Material(Shader.Find("Sprites/Default")) { name = "icons" });
+		Engine.Step(0.02f);
+		Console.WriteLine("14. Text mesh: 'Stage 1' at size 0.5 -> {0}; after 'Stage 1\\nclear [icon:0]' and a frame: {1} vertices, size {2}, materials [{3}]",
+			first, mesh.vertices.Length, mesh.bounds.size, Join(title.GetComponent<MeshRenderer>().sharedMaterials.Select(m => m.name)));
+
+		var go = Create("Score");
+		go.AddComponent<NumberText>();
+		go.GetComponent<PTextMesh>().Font = font;
+		var score = Load(go.GetComponent<NumberText>());
+		score.Number = 120;
+		var shown = new List<string> { go.GetComponent<PTextMesh>().Text };
+		score.SetNumber(200);
+		for (var i = 0; i < 5; i++)
+		{
+			Engine.Step(0.2f);
+			shown.Add(go.GetComponent<PTextMesh>().Text);
+		}
+		Console.WriteLine("15. Counting number: Number = 120 then SetNumber(200), shown every 0.2 s: [{0}]", Join(shown));
 	}
 }

@@ -1,4 +1,6 @@
+using System;
 using DG.Tweening;
+using UnityEngine;
 
 public static class TweenEx
 {
@@ -9,5 +11,13 @@ public static class TweenEx
 		{
 			tween.Kill();
 		}
+	}
+
+	// Counts from `from` to `to` at numbersPerSecond, taking between minDuration and maxDuration seconds,
+	// and hands on each whole number.
+	public static Tweener CountNumber(Action<int> onValue, int from, int to, float numbersPerSecond, float minDuration, float maxDuration)
+	{
+		var duration = Mathf.Clamp(Math.Abs(to - from) / numbersPerSecond, minDuration, maxDuration);
+		return DOTween.To(() => from, x => onValue(x), to, duration).SetEase(Ease.Linear);
 	}
 }

@@ -378,3 +378,68 @@ namespace UnityEngine.UI
 	{
 	}
 }
+
+namespace UnityEngine
+{
+	public enum FontStyle
+	{
+		Normal
+	}
+
+	public struct CharacterInfo
+	{
+		public int advance;
+		public int minX;
+		public int maxX;
+		public int minY;
+		public int maxY;
+		public Vector2 uvBottomLeft;
+		public Vector2 uvTopRight;
+	}
+
+	// A dynamic font with plain fixed-width glyphs: each is half as wide as the size asked for and as
+	// tall, standing on the baseline, its uvs a cell of a 16 x 16 grid on a blank texture.
+	public sealed class Font : Object
+	{
+		public delegate void FontTextureRebuildCallback();
+
+		readonly System.Collections.Generic.HashSet<(char, int)> requested_ = new System.Collections.Generic.HashSet<(char, int)>();
+
+		public Font(string name)
+		{
+			this.name = name;
+			material = new Material(Shader.Find("GUI/Text Shader")) { mainTexture = new Texture2D(256, 256) };
+		}
+
+		public Material material { get; set; }
+		public FontTextureRebuildCallback textureRebuildCallback { get; set; }
+
+		public bool dynamic
+		{
+			get { return true; }
+		}
+
+		public void RequestCharactersInTexture(string characters, int size, FontStyle style)
+		{
+			foreach (var ch in characters)
+			{
+				requested_.Add((ch, size));
+			}
+		}
+
+		public bool GetCharacterInfo(char ch, out CharacterInfo info, int size, FontStyle style)
+		{
+			info = new CharacterInfo();
+			if (!requested_.Contains((ch, size)))
+			{
+				return false;
+			}
+			info.advance = info.maxX = Math.Max(1, size / 2);
+			info.maxY = size;
+			var cell = new Vector2(ch % 16, 15 - ch / 16 % 16) * (1f / 16f);
+			info.uvBottomLeft = cell;
+			info.uvTopRight = cell + Vector2.one * (1f / 16f);
+			return true;
+		}
+	}
+}

@@ -19,6 +19,12 @@ public abstract class SceneTest : IDisposable
 		return component;
 	}
 
+	// Sets a private serialized field, as Unity does when it loads the scene.
+	protected static void Set(object target, string field, object value)
+	{
+		target.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(target, value);
+	}
+
 	protected static void Frames(int count, float seconds = 0.1f)
 	{
 		for (var i = 0; i < count; i++)
