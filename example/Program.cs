@@ -25,7 +25,9 @@ public static class Program
 	{
 	}
 
-	public static void Main()
+	// Optional arguments: the URL of a running log server and the file it appends to;
+	// without them the example starts the log server from stubs/ itself.
+	public static void Main(string[] args)
 	{
 		EncryptedValues();
 		Records();
@@ -40,6 +42,8 @@ public static class Program
 		Sound();
 		Flip();
 		Text();
+		RemoteLogging(args);
+		Engine.Clear();
 	}
 
 	// A GameObject that wakes on Load, after its fields are set, as Unity loads a scene.
@@ -377,5 +381,51 @@ public static class Program
 			shown.Add(go.GetComponent<PTextMesh>().Text);
 		}
 		Console.WriteLine("15. Counting number: Number = 120 then SetNumber(200), shown every 0.2 s: [{0}]", Join(shown));
+	}
+
+	static void RemoteLogging(string[] args)
+	{
+		System.Diagnostics.Process server = null;
+		var url = args.Length > 0 ? args[0] : null;
+		var file = args.Length > 1 ? args[1] : System.IO.Path.GetTempFileName();
+		if (url == null)
+		{
+			var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+			listener.Start();
+			var port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+			listener.Stop();
+			url = "http://127.0.0.1:" + port;
+			var dll = System.IO.Path.Combine(AppContext.BaseDirectory, "LogServer.dll");
+			server = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("dotnet", $"\"{dll}\" {port} \"{file}\"") { RedirectStandardOutput = true });
+			server.StandardOutput.ReadLine();
+		}
+		var lines = System.IO.File.Exists(file) ? System.IO.File.ReadAllLines(file).Length : 0;
+
+		// The game's settings asset, as Unity loads it.
+		var config = ScriptableObject.CreateInstance<GameConfig>();
+		config.buildName = "fenmeto-example";
+		config.buildVersion = "1.0";
+		config.buildNumber = "42";
+		config.loggerURL = url;
+		config.sendMongoLogs = true;
+		config.minMongoLogUploadSize_kb = 0;
+		Backpack.Locator.Register(config);
+		var logger = Load(Create("Logger").AddComponent<RemoteLogger.Logger>());
+		logger.LogEvent("shop", "buy", 120, "gem_pack");
+		LogMediator.LogEvent("ui", "open_popup", "Settings");
+		System.Threading.Thread.Sleep(300);
+		logger.TrySubmitLogs();
+		for (var i = 0; i < 4; i++)
+		{
+			Engine.Step(0.02f);
+		}
+		var received = System.IO.File.ReadAllLines(file).Skip(lines).Select(line => (Dictionary<string, object>)MiniJSON.Json.Deserialize(line))
+			.Where(e => (string)e["#session_id"] == logger.SessionId).ToList();
+		Console.WriteLine("16. Remote logging: persistent id {0}; the server received this session's [{1}] with build {2}, scene {3}",
+			logger.PersistentId, Join(received.Select(e => e["category"] + "/" + e["action"])), received.Select(e => e["#build_name"]).FirstOrDefault(), received.Select(e => e["#scene"]).FirstOrDefault());
+		if (server != null)
+		{
+			server.Kill();
+		}
 	}
 }
