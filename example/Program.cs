@@ -43,6 +43,7 @@ public static class Program
 		Flip();
 		Text();
 		RemoteLogging(args);
+		InputPlayback();
 		Engine.Clear();
 	}
 
@@ -427,5 +428,41 @@ public static class Program
 		{
 			server.Kill();
 		}
+	}
+
+	// One frame of the game: the engine steps, then the game updates InputInterface and reads it.
+	static string InputFrame()
+	{
+		Engine.Step(0.02f);
+		InputInterface.Update();
+		return string.Format("{0}{1}@{2:0},{3:0}", InputInterface.GetKeyDown(KeyCode.Space) ? "jump" : "", InputInterface.GetMouseButton(0) ? "fire" : "",
+			InputInterface.mousePosition.x, InputInterface.mousePosition.y);
+	}
+
+	static void InputPlayback()
+	{
+		InputInterface.Init();
+		InputInterface.GetKeyDown(KeyCode.Space);
+		InputInterface.StartRecordInput();
+		var live = new List<string>();
+		Input.SetMousePosition(new Vector3(640f, 360f, 0f));
+		live.Add(InputFrame());
+		Input.SetKey(KeyCode.Space, true);
+		live.Add(InputFrame());
+		Input.SetKey(KeyCode.Space, false);
+		Input.SetMouseButton(0, true);
+		Input.SetMousePosition(new Vector3(900f, 100f, 0f));
+		live.Add(InputFrame());
+		Input.SetMouseButton(0, false);
+		live.Add(InputFrame());
+		var saved = InputInterface.SaveRecordInputsByString();
+		var keyframes = InputInterface.LoadRecordInputsFromString(saved);
+		var offsets = Join(keyframes.Select(k => k.updateCnt));
+		Input.SetMousePosition(Vector3.zero);
+		var ended = false;
+		InputInterface.StartPlayInput(keyframes, true, () => ended = true);
+		var played = Enumerable.Range(0, 18).Select(i => InputFrame()).ToList().Skip(10);
+		Console.WriteLine("17. Input recording: live [{0}] saved as {1} chars, keyframes at [{2}]; played back from the 10th update [{3}]; onEnd {4}, live again {5}",
+			Join(live), saved.Length, offsets, Join(played), ended, !InputInterface.isPlayingInput);
 	}
 }
