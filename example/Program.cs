@@ -25,6 +25,11 @@ public static class Program
 	{
 	}
 
+	// The game's own popup.
+	public class RewardPopup : Popup<RewardPopup, DefaultPopupProp>
+	{
+	}
+
 	// Optional arguments: the URL of a running log server and the file it appends to;
 	// without them the example starts the log server from stubs/ itself.
 	public static void Main(string[] args)
@@ -44,6 +49,7 @@ public static class Program
 		Text();
 		RemoteLogging(args);
 		InputPlayback();
+		Popups();
 		Engine.Clear();
 	}
 
@@ -464,5 +470,89 @@ public static class Program
 		var played = Enumerable.Range(0, 18).Select(i => InputFrame()).ToList().Skip(10);
 		Console.WriteLine("17. Input recording: live [{0}] saved as {1} chars, keyframes at [{2}]; played back from the 10th update [{3}]; onEnd {4}, live again {5}",
 			Join(live), saved.Length, offsets, Join(played), ended, !InputInterface.isPlayingInput);
+	}
+
+	static GameObject Prefab(string name, params Type[] components)
+	{
+		var go = Create(name);
+		go.AddComponent<RectTransform>();
+		foreach (var type in components)
+		{
+			go.AddComponent(type);
+		}
+		return go;
+	}
+
+	static void Popups()
+	{
+		// Prefabs, then the pool and the Overlay popup system, as the scene holds them.
+		var spinnerPrefab = Prefab("Spinner", typeof(Canvas), typeof(UnityEngine.UI.CanvasScaler), typeof(Spinner));
+		var layer = new GameObject("SpinnerLayer");
+		layer.transform.SetParent(spinnerPrefab.transform, false);
+		var spinnerAction = layer.AddComponent<SpinnerAction>();
+		spinnerAction.canvasGroup = layer.AddComponent<CanvasGroup>();
+		spinnerAction.spinner = new GameObject("Icon").transform;
+		spinnerAction.spinner.SetParent(layer.transform, false);
+		typeof(Spinner).GetField("spinnerLayer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(spinnerPrefab.GetComponent<Spinner>(), spinnerAction);
+		var pool = Create("ObjectPool").AddComponent<ObjectPool>();
+		pool.prefabs = new[] { Prefab("PopupBackground", typeof(UnityEngine.UI.Image)), Prefab("RewardPopup", typeof(Canvas), typeof(UnityEngine.UI.CanvasScaler), typeof(RewardPopup)), spinnerPrefab };
+		Load(pool);
+		var overlay = Create("Overlay").AddComponent<PopupSystem>();
+		overlay.id = "Overlay";
+		overlay.isDefault = true;
+		overlay.canvasCamera = new GameObject("UICamera").AddComponent<Camera>();
+		Load(overlay);
+		RemoteLogger.Logger.Instance.debugMode = true;
+		var log = new System.IO.StringWriter();
+		var stderr = Console.Error;
+		Console.SetError(log);
+
+		var first = overlay.OpenPopup("RewardPopup", new DefaultPopupProp());
+		var dismissed = false;
+		overlay.OpenAndWaitPopup("RewardPopup", new DefaultPopupProp(), () => dismissed = true);
+		var second = overlay.TopPopup;
+		var background = second.transform.GetChild(0).GetComponent<UnityEngine.UI.Image>();
+		var alphas = new List<string>();
+		for (var i = 0; i < 3; i++)
+		{
+			Engine.Step(0.1f);
+			alphas.Add(background.color.a.ToString("F2"));
+		}
+		var opened = string.Format("{0} open, top is the second ({1}), planes {2} and {3}, background alpha [{4}]", overlay.PopupCount, overlay.TopPopup == second,
+			first.GetComponent<Canvas>().planeDistance, second.GetComponent<Canvas>().planeDistance, Join(alphas));
+		overlay.PopPopup();
+		Engine.Step(0.1f);
+		var afterPop = string.Format("after PopPopup: {0} open, onDismiss ran {1}, popup pooled {2}", overlay.PopupCount, dismissed, !second.gameObject.activeSelf);
+		overlay.DismissAll();
+		Console.SetError(stderr);
+		Console.WriteLine("18. Popups: {0}; {1}; after DismissAll {2} open; logged open_popup x{3}, close_popup x{4}", opened, afterPop, overlay.PopupCount,
+			log.ToString().Split("action: open_popup").Length - 1, log.ToString().Split("action: close_popup").Length - 1);
+		RemoteLogger.Logger.Instance.debugMode = false;
+
+		var loading = Spinner.Open(0.5f);
+		var saving = Spinner.Open();
+		var spinner = (Spinner)overlay.TopPopup;
+		var group = spinner.transform.GetChild(1).GetComponent<CanvasGroup>();
+		var shown = new List<string>();
+		for (var i = 0; i < 10; i++)
+		{
+			Engine.Step(0.1f);
+			shown.Add(group.alpha.ToString("F1"));
+		}
+		var turned = spinner.transform.GetChild(1).GetChild(0).rotation * new Vector3(1f, 0f, 0f);
+		var angle = Math.Atan2(turned.y, turned.x) * 180.0 / Math.PI;
+		loading.Dispose();
+		loading.Dispose();
+		Engine.Step(0.1f);
+		var stillOpen = overlay.PopupCount;
+		saving.Dispose();
+		var hidden = new List<string>();
+		for (var i = 0; i < 6; i++)
+		{
+			Engine.Step(0.1f);
+			hidden.Add(group.alpha.ToString("F1"));
+		}
+		Console.WriteLine("19. Spinner: two Open() calls share {0} popup; alpha every 0.1 s after a 0.5 s delay [{1}], icon at {2:F0} deg after 1 s; one disposed twice: {3} open; both disposed, alpha [{4}], then {5} open",
+			stillOpen, Join(shown), angle, stillOpen, Join(hidden), overlay.PopupCount);
 	}
 }

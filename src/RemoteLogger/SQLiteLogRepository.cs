@@ -39,13 +39,14 @@ namespace RemoteLogger
 
 		public void Destroy()
 		{
+			this.stopInsertLogWorker_ = true;
+			this.insertLogWorker_.Join();
+			this.insertLogWorker_ = null;
+
 			if (this.dbConnection_ != null) {
 				this.dbConnection_.Close();
 			}
 			this.dbConnection_ = null;
-
-			this.stopInsertLogWorker_ = true;
-			this.insertLogWorker_ = null;
 		}
 
 		private void OpenConnection()
