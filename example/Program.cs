@@ -50,6 +50,7 @@ public static class Program
 		RemoteLogging(args);
 		InputPlayback();
 		Popups();
+		ProfilePictures();
 		Engine.Clear();
 	}
 
@@ -531,6 +532,7 @@ public static class Program
 
 		var loading = Spinner.Open(0.5f);
 		var saving = Spinner.Open();
+		var shared = overlay.PopupCount;
 		var spinner = (Spinner)overlay.TopPopup;
 		var group = spinner.transform.GetChild(1).GetComponent<CanvasGroup>();
 		var shown = new List<string>();
@@ -553,6 +555,52 @@ public static class Program
 			hidden.Add(group.alpha.ToString("F1"));
 		}
 		Console.WriteLine("19. Spinner: two Open() calls share {0} popup; alpha every 0.1 s after a 0.5 s delay [{1}], icon at {2:F0} deg after 1 s; one disposed twice: {3} open; both disposed, alpha [{4}], then {5} open",
-			stillOpen, Join(shown), angle, stillOpen, Join(hidden), overlay.PopupCount);
+			shared, Join(shown), angle, stillOpen, Join(hidden), overlay.PopupCount);
+	}
+
+	// An avatar as a PNG file, a colour gradient of the size given; its file:// URL.
+	static string Avatar(string name, int width, int height)
+	{
+		var path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), name + ".png");
+		var data = Enumerable.Range(0, width * height).SelectMany(i => new byte[] { (byte)(i % width * 8), (byte)(i / width * 8), 128, 255 }).ToArray();
+		using (var stream = System.IO.File.Create(path))
+		{
+			new StbImageWriteSharp.ImageWriter().WritePng(data, width, height, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, stream);
+		}
+		return new Uri(path).AbsoluteUri;
+	}
+
+	static void ProfilePictures()
+	{
+		var manager = Create("ProfileSprites").AddComponent<ProfileSpriteManager>();
+		manager.atlasWidth = 64;
+		manager.atlasHeight = 64;
+		manager.defaultProfileSprite = Sprite.Create(new Texture2D(32, 32), new Rect(0, 0, 32, 32), Vector2.one * 0.5f);
+		manager.defaultProfileSprite.name = "default";
+		Load(manager);
+		var results = new List<string>();
+		var sprites = new List<Sprite>();
+		var pages = new List<Texture2D>();
+		Action<Sprite> onSuccess = sprite =>
+		{
+			sprites.Add(sprite);
+			if (sprite.name == null && !pages.Contains(sprite.texture))
+			{
+				pages.Add(sprite.texture);
+			}
+			results.Add(sprite.name ?? string.Format("page {0} at ({1}, {2})", pages.IndexOf(sprite.texture) + 1, sprite.rect.x, sprite.rect.y));
+		};
+		manager.Fetch("friends", "", 24, 24, onSuccess, null);
+		foreach (var name in new[] { "alice", "bob", "carol", "dave", "erin" })
+		{
+			manager.Fetch("friends", Avatar(name, name == "bob" ? 48 : 24, 24), 24, 24, onSuccess, () => results.Add("failed"));
+		}
+		manager.Fetch("friends", "file:///nonexistent/frank.png", 24, 24, onSuccess, () => results.Add("frank failed"));
+		Engine.Step(0.02f);
+		manager.Fetch("friends", Avatar("alice", 24, 24), 24, 24, onSuccess, null);
+		var bob = sprites[2];
+		var pixel = bob.texture.GetPixels32()[((int)bob.rect.y + 4) * 64 + (int)bob.rect.x + 3];
+		Console.WriteLine("20. Profile pictures: [{0}]; alice again is the same sprite {1}; bob (48 x 24, scaled to 24 x 24) pixel (3, 4) on the atlas {2}",
+			Join(results), sprites.Last() == sprites[1], pixel);
 	}
 }

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (the host): WWW and WWWForm. The request is made in the constructor:
-// http(s) through HttpClient (a form is posted as multipart), file:// read from disk.
+// http(s) through HttpClient (a form is posted as multipart), file:// read from disk; `texture` decodes
+// the bytes with StbImageSharp.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -45,6 +46,32 @@ namespace UnityEngine
 		public string text
 		{
 			get { return Encoding.UTF8.GetString(bytes); }
+		}
+
+		// The image, row 0 at the bottom as in Unity; null when the bytes are not an image.
+		public Texture2D texture
+		{
+			get
+			{
+				StbImageSharp.ImageResult image;
+				try
+				{
+					image = StbImageSharp.ImageResult.FromMemory(bytes, StbImageSharp.ColorComponents.RedGreenBlueAlpha);
+				}
+				catch (Exception)
+				{
+					return null;
+				}
+				var pixels = new Color32[image.Width * image.Height];
+				for (var i = 0; i < pixels.Length; i++)
+				{
+					var source = ((image.Height - 1 - i / image.Width) * image.Width + i % image.Width) * 4;
+					pixels[i] = new Color32(image.Data[source], image.Data[source + 1], image.Data[source + 2], image.Data[source + 3]);
+				}
+				var result = new Texture2D(image.Width, image.Height);
+				result.SetPixels32(pixels);
+				return result;
+			}
 		}
 	}
 
