@@ -8,29 +8,12 @@ namespace UnityEngine
 {
 	public enum KeyCode
 	{
-		None = 0,
-		Space = 32,
-		A = 97,
-		B = 98,
-		C = 99,
-		D = 100,
-		S = 115,
-		W = 119,
-		X = 120,
-		Z = 122,
-		UpArrow = 273,
-		DownArrow = 274,
-		RightArrow = 275,
-		LeftArrow = 276
+		Space = 32
 	}
 
 	public enum TouchPhase
 	{
-		Began,
-		Moved,
-		Stationary,
-		Ended,
-		Canceled
+		Began
 	}
 
 	public enum DeviceOrientation
@@ -40,9 +23,7 @@ namespace UnityEngine
 
 	public enum IMECompositionMode
 	{
-		Auto,
-		On,
-		Off
+		Auto
 	}
 
 	public struct Touch

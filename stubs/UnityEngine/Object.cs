@@ -9,7 +9,6 @@ namespace UnityEngine
 {
 	public enum HideFlags
 	{
-		None = 0,
 		HideAndDontSave = 61
 	}
 
@@ -43,11 +42,6 @@ namespace UnityEngine
 		public static bool operator !=(Object a, Object b)
 		{
 			return !(a == b);
-		}
-
-		public static implicit operator bool(Object o)
-		{
-			return !IsNull(o);
 		}
 
 		public override bool Equals(object other)
@@ -166,11 +160,6 @@ namespace UnityEngine
 		public Transform transform
 		{
 			get { return (Transform)components_[0]; }
-		}
-
-		public GameObject gameObject
-		{
-			get { return this; }
 		}
 
 		public bool activeSelf
@@ -354,11 +343,6 @@ namespace UnityEngine
 		{
 			return gameObject.GetComponent<T>();
 		}
-
-		public Component GetComponent(Type type)
-		{
-			return gameObject.GetComponent(type);
-		}
 	}
 
 	public class Behaviour : Component
@@ -431,11 +415,6 @@ namespace UnityEngine
 			}
 			cache_[(type, message)] = method;
 			return method;
-		}
-
-		public static bool Has(Object target, string message)
-		{
-			return Find(target.GetType(), message) != null;
 		}
 
 		public static void Send(Object target, string message)

@@ -227,11 +227,6 @@ namespace UnityEngine
 	{
 		readonly Dictionary<int, object> values_ = new Dictionary<int, object>();
 
-		public bool isEmpty
-		{
-			get { return values_.Count == 0; }
-		}
-
 		public void Clear()
 		{
 			values_.Clear();
@@ -287,11 +282,8 @@ namespace UnityEngine
 		{
 			this.width = width;
 			this.height = height;
-			format = textureFormat;
 			pixels_ = new Color32[width * height];
 		}
-
-		public TextureFormat format { get; private set; }
 
 		public Color32[] GetPixels32()
 		{
