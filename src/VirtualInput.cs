@@ -65,8 +65,14 @@ public class VirtualInput
 		mousePresent = InputInterface.mousePresent;
 		mouseScrollDelta = InputInterface.mouseScrollDelta;
 		simulateMouseWithTouches = InputInterface.simulateMouseWithTouches;
-		virtualTouchCount = InputInterface.virtualTouchCount;
-		virtualTouches = (VirtualTouch[])(InputInterface.virtualTouches ?? new VirtualTouch[0]).Clone();
+		virtualTouchCount = InputInterface.touchCount;
+		virtualTouches = new VirtualTouch[virtualTouchCount];
+		for (var i = 0; i < virtualTouchCount; ++i)
+		{
+			virtualTouches[i].fingerId = InputInterface.touches[i].fingerId;
+			virtualTouches[i].phase = InputInterface.touches[i].phase;
+			virtualTouches[i].position = InputInterface.touches[i].position;
+		}
 		touchPressureSupported = InputInterface.touchPressureSupported;
 		touchSupported = InputInterface.touchSupported;
 		cheatString = InputInterface.cheatString;
@@ -141,6 +147,7 @@ public class VirtualInput
 	{
 		anyKey = false;
 		anyKeyDown = false;
+		virtualTouchCount = 0;
 		foreach (var axisName in InputInterface.axisState.Keys)
 		{
 			SetAxis(axisName, 0f);

@@ -9,6 +9,7 @@ using System.Text.Json;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 
 var port = args[0];
@@ -47,5 +48,6 @@ app.MapPost("/upload", async (HttpRequest request) =>
 	}
 });
 
+app.Start();
 Console.WriteLine("Log server on http://127.0.0.1:{0}, appending events to {1}", port, logFile);
-app.Run();
+app.WaitForShutdown();

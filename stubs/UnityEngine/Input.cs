@@ -13,7 +13,6 @@ namespace UnityEngine
 
 	public enum TouchPhase
 	{
-		Began
 	}
 
 	public enum DeviceOrientation
@@ -23,7 +22,6 @@ namespace UnityEngine
 
 	public enum IMECompositionMode
 	{
-		Auto
 	}
 
 	public struct Touch

@@ -616,10 +616,6 @@ namespace UnityEngine
 		{
 		}
 
-		public RequireComponent(Type type, Type type2, Type type3) : this(new[] { type, type2, type3 })
-		{
-		}
-
 		RequireComponent(Type[] types)
 		{
 			this.types = types;

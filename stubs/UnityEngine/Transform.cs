@@ -19,12 +19,6 @@ namespace UnityEngine
 			set { localPosition_ = value; }
 		}
 
-		public Quaternion localRotation
-		{
-			get { return localRotation_; }
-			set { localRotation_ = value; }
-		}
-
 		public Vector3 localScale
 		{
 			get { return localScale_; }
@@ -34,7 +28,6 @@ namespace UnityEngine
 		public Transform parent
 		{
 			get { return parent_; }
-			set { SetParent(value); }
 		}
 
 		public Vector3 position
@@ -72,11 +65,6 @@ namespace UnityEngine
 			}
 			parent_.children_.Remove(this);
 			parent_.children_.Insert(Math.Min(index, parent_.children_.Count), this);
-		}
-
-		public void SetParent(Transform newParent)
-		{
-			SetParent(newParent, true);
 		}
 
 		public void SetParent(Transform newParent, bool worldPositionStays)
