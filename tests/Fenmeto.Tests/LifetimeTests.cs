@@ -37,9 +37,12 @@ public class LifetimeTests : SceneTest
 	{
 		var manager = Load(Create("manager").AddComponent<GameManager>());
 		Assert.Same(manager, GameManager.instance);
-		Assert.Equal(1, manager.inits);
+		var second = Load(Create("second").AddComponent<GameManager>());
+		Assert.Same(manager, GameManager.instance);
+		Assert.Equal(new[] { 1, 0 }, new[] { manager.inits, second.inits });
+		Object.Destroy(second.gameObject);
 		Object.Destroy(manager.gameObject);
-		Assert.Equal(1, GameManager.finalized);
+		Assert.Equal(2, GameManager.finalized);
 		Assert.Null(GameManager.instance);
 	}
 

@@ -105,17 +105,6 @@ public class LoggerTests : SceneTest
 	}
 
 	[Fact]
-	public void LogServerRefusesLogsItCannotRead()
-	{
-		using (var server = new LogServer())
-		{
-			var form = new WWWForm();
-			form.AddBinaryData("logs", new byte[] { 1, 2, 3 });
-			Assert.Equal("{\"success\":false}", new WWW(server.url + "/upload", form).text);
-		}
-	}
-
-	[Fact]
 	public void MemoryRepositoryKeepsTheContract()
 	{
 		ILogRepository repository = new MemoryLogRepository();

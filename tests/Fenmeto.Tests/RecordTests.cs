@@ -49,6 +49,7 @@ public class RecordTests
 		copy.SetMergeStrategy("level", v => (int)v > copy.level);
 		copy.items.SetItemMergeStrategy((key, oldValue, newValue) => oldValue == null);
 		copy.Merge(incoming.Dump());
+		Assert.Equal(2, heard);
 		Assert.Equal(3, copy.level);
 		Assert.Equal("bob", copy.nickname);
 		Assert.Equal(5, copy.items[7].count);

@@ -132,27 +132,29 @@ public class RenderTests : SceneTest
 	{
 		var camera = Create("camera").AddComponent<RenderLayerSorter>();
 		camera.transform.position = new Vector3(0f, 5f, -10f);
+		camera.transform.Rotate(new Vector3(1f, 0f, 0f), 30f);
 		Load(camera);
 		var renderers = new List<SpriteRenderer>();
-		foreach (var z in new[] { 3f, -2f, 8f, 0f })
+		foreach (var position in new[] { new Vector3(0f, 0f, 3f), new Vector3(0f, 0f, -2f), new Vector3(0f, 20f, 8f), Vector3.zero })
 		{
-			var go = Create("z" + z);
-			go.transform.position = new Vector3(0f, 0f, z);
+			var go = Create("z" + position.z);
+			go.transform.position = position;
 			renderers.Add(go.AddComponent<SpriteRenderer>());
 			Load(go.AddComponent<RenderLayerSortable>());
 		}
+		renderers[1].GetComponent<RenderLayerSortable>().addDistance = 3f;
 		var canvasGo = Create("canvas");
 		canvasGo.transform.position = new Vector3(0f, 0f, 20f);
 		var canvas = canvasGo.AddComponent<Canvas>();
 		Load(canvasGo.AddComponent<RenderLayerSortable>());
 		Frames(1);
-		Assert.Equal(new[] { 2, 4, 1, 3 }, renderers.Select(r => r.sortingOrder));
+		Assert.Equal(new[] { 2, 3, 1, 4 }, renderers.Select(r => r.sortingOrder));
 		Assert.True(canvas.overrideSorting);
 		Assert.Equal(0, canvas.sortingOrder);
 
 		renderers[2].gameObject.SetActive(false);
 		renderers[0].transform.position = new Vector3(0f, 0f, -5f);
 		Frames(1);
-		Assert.Equal(new[] { 3, 2, 1 }, new[] { 0, 1, 3 }.Select(i => renderers[i].sortingOrder));
+		Assert.Equal(new[] { 3, 1, 2 }, new[] { 0, 1, 3 }.Select(i => renderers[i].sortingOrder));
 	}
 }

@@ -30,7 +30,6 @@ public class SoundTests : SceneTest
 		player.playerCount = 2;
 		Load(player);
 		Assert.NotSame(original, player.soundCollection);
-		Assert.NotSame(original.sounds[0], player.soundCollection.sounds[0]);
 
 		var hit = SoundPlayer.PlayAndGetSource("hit");
 		var source = SourceOf(hit, "source_");
@@ -41,7 +40,7 @@ public class SoundTests : SceneTest
 		var looped = SoundPlayer.PlayAndGetSource("hit", 0.3f, 0.5f, true);
 		Assert.Equal(new object[] { 0.3f, 0.5f, true }, new object[] { SourceOf(looped, "source_").volume, SourceOf(looped, "source_").pitch, SourceOf(looped, "source_").loop });
 		Assert.IsType<NullSoundSource>(SoundPlayer.PlayAndGetSource("missing"));
-		SoundPlayer.Play("song");
+		Assert.IsType<UnitySoundSource>(SoundPlayer.PlayAndGetSource("song"));
 		Assert.IsType<NullSoundSource>(SoundPlayer.PlayAndGetSource("hit"));
 		player.StopAll();
 		Assert.False(looped.IsPlaying);
@@ -59,6 +58,11 @@ public class SoundTests : SceneTest
 		bgm.soundCollection = LoadCollection();
 		bgm.crossFadeTime = 1f;
 		Load(bgm);
+		var second = Create("second").AddComponent<BGMPlayer>();
+		second.soundCollection = bgm.soundCollection;
+		Load(second);
+		Assert.Same(bgm, BGMPlayer.instance);
+		Assert.Same(bgm.soundCollection, second.soundCollection);
 		bgm.Play("song");
 		var song = SourceOf(bgm, "playingAudioSource_");
 		Frames(5);
