@@ -273,6 +273,7 @@ public class InputInterface
             firstInput.vinput = new VirtualInput();
             firstInput.vinput.mousePresent = true;
 
+            playingVirtualInputList_ = new List<VirtualInputKeyframe>(playingVirtualInputList_);
             playingVirtualInputList_.Insert(0, firstInput);
         }
     }
@@ -411,11 +412,8 @@ public class InputInterface
         }
         //转换输入到  左下角
         //所有虚拟输入全部乘以 windowSize
-        VirtualInput.ConvertPosToLBFrom(virtualInput_.anchorType, ref virtualInput_.mousePosition);
-        for (int i =0; i < virtualInput_.virtualTouchCount; ++i)
-        {
-            VirtualInput.ConvertPosToLBFrom(virtualInput_.anchorType, ref virtualInput_.virtualTouches[i].position);
-        }
+        Vector3 virtualMousePosition = virtualInput_.mousePosition;
+        VirtualInput.ConvertPosToLBFrom(virtualInput_.anchorType, ref virtualMousePosition);
 
         int windowSize = Mathf.Min(Screen.width, Screen.height);
         //----加载输入
@@ -423,7 +421,7 @@ public class InputInterface
         anyKeyDown = virtualInput_.anyKeyDown;
         inputString = virtualInput_.inputString;
 
-        mousePosition = virtualInput_.mousePosition;
+        mousePosition = virtualMousePosition;
         mousePresent  = virtualInput_.mousePresent;
         mouseScrollDelta = virtualInput_.mouseScrollDelta;
 
@@ -431,9 +429,12 @@ public class InputInterface
 
         //不直接对ref结构赋值
         virtualTouchCount = virtualInput_.virtualTouchCount;
+        if (virtualTouchCount > virtualTouches.Length)
+            virtualTouches = new VirtualTouch[virtualTouchCount];
         for (int i = 0; i < virtualTouchCount; ++i)
         {
             virtualTouches[i] = virtualInput_.virtualTouches[i];
+            VirtualInput.ConvertPosToLBFrom(virtualInput_.anchorType, ref virtualTouches[i].position);
         }
 
         touchPressureSupported = virtualInput_.touchPressureSupported;
@@ -639,12 +640,20 @@ public class InputInterface
             newVirtualInput.virtualTouches[i].position = Input.touches[i].position;
         }
 
+        foreach (string key in axisState.Keys)
+        {
+            if (axisState[key].value != Input.GetAxis(key))
+            {
+                hasAnyNewInput = true;
+                newVirtualInput.SetAxis(key, Input.GetAxis(key));
+            }
+        }
         foreach (string key in axisRawState.Keys)
         {
             if (axisRawState[key].value != Input.GetAxisRaw(key))
             {
                 hasAnyNewInput = true;
-                newVirtualInput.SetAxis(key, Input.GetAxisRaw(key));
+                newVirtualInput.SetAxisRaw(key, Input.GetAxisRaw(key));
             }
         }
         foreach (string key in buttonState.Keys)

@@ -82,6 +82,10 @@ public class VirtualInput
 	public void SetAxis(string axisName, float value)
 	{
 		axisState = Set(axisState, axisName, value);
+	}
+
+	public void SetAxisRaw(string axisName, float value)
+	{
 		axisRawState = Set(axisRawState, axisName, value);
 	}
 
@@ -154,7 +158,7 @@ public class VirtualInput
 		}
 		foreach (var axisName in InputInterface.axisRawState.Keys)
 		{
-			SetAxis(axisName, 0f);
+			SetAxisRaw(axisName, 0f);
 		}
 		foreach (var buttonName in InputInterface.buttonState.Keys)
 		{

@@ -1,6 +1,7 @@
-// Stand-in for the Unity engine (the host): the input devices. The host sets keys, mouse buttons and
-// the mouse position with SetKey, SetMouseButton and SetMousePosition (not Unity's); Down and Up are
-// what changed since the previous frame. What no one sets reads as on a machine without that device.
+// Stand-in for the Unity engine (the host): the input devices. The host sets keys, mouse buttons, the
+// mouse position and axes with SetKey, SetMouseButton, SetMousePosition and SetAxis (not Unity's); Down
+// and Up are what changed since the previous frame. What no one sets reads as on a machine without that
+// device.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -53,6 +54,8 @@ namespace UnityEngine
 		static readonly bool[] lastMouse_ = new bool[3];
 		static readonly bool[] mouseDown_ = new bool[3];
 		static readonly bool[] mouseUp_ = new bool[3];
+		static readonly Dictionary<string, float> axes_ = new Dictionary<string, float>();
+		static readonly Dictionary<string, float> rawAxes_ = new Dictionary<string, float>();
 
 		// The host's setters.
 		public static void SetKey(KeyCode key, bool pressed)
@@ -77,6 +80,12 @@ namespace UnityEngine
 			mousePosition = position;
 		}
 
+		public static void SetAxis(string axisName, float value, float rawValue)
+		{
+			axes_[axisName] = value;
+			rawAxes_[axisName] = rawValue;
+		}
+
 		internal static void NextFrame()
 		{
 			keysDown_ = new HashSet<KeyCode>(keys_.Except(lastKeys_));
@@ -93,6 +102,8 @@ namespace UnityEngine
 		internal static void Reset()
 		{
 			keys_.Clear();
+			axes_.Clear();
+			rawAxes_.Clear();
 			for (var i = 0; i < mouse_.Length; i++)
 			{
 				mouse_[i] = false;
@@ -130,8 +141,8 @@ namespace UnityEngine
 		public static bool multiTouchEnabled { get; set; }
 		public static bool simulateMouseWithTouches { get; set; } = true;
 
-		public static float GetAxis(string axisName) { return 0f; }
-		public static float GetAxisRaw(string axisName) { return 0f; }
+		public static float GetAxis(string axisName) { return axes_.GetValueOrDefault(axisName); }
+		public static float GetAxisRaw(string axisName) { return rawAxes_.GetValueOrDefault(axisName); }
 		public static bool GetButton(string buttonName) { return false; }
 		public static bool GetButtonDown(string buttonName) { return false; }
 		public static bool GetButtonUp(string buttonName) { return false; }
