@@ -204,7 +204,7 @@ public abstract class Record : RecordBase
         if (type.IsEnum)
         {
             // System.Int64 value, should get store type
-            return value;
+            return Enum.ToObject(type, value);
         }
         else if (type == typeof(DateTime) || type == typeof(DateTime?))
         {
@@ -234,7 +234,8 @@ public abstract class Record : RecordBase
             type == typeof(string) ||
             type == typeof(bool) ||
             type == typeof(float) ||
-            type == typeof(double))
+            type == typeof(double) ||
+            type == typeof(System.Object))
         {
             return value;
         }

@@ -117,6 +117,7 @@ public abstract class RecordBase
     if (source == null || source.Count == 0) {
       return;
     }
+    source = new Dictionary<string, object>(source); // the defaults are taken out of a copy
 
     DisableEmit();
     LoadOverwriteDefaults(source);

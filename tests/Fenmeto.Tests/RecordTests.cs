@@ -17,13 +17,15 @@ public class RecordTests
 		public string nickname;
 		public DateTime joined;
 		public int[] scores;
+		public DayOfWeek day;
+		public object note;
 		public readonly IntRecordCollection<Item> items = new IntRecordCollection<Item>();
 		public readonly StrRecordCollection<Item> named = new StrRecordCollection<Item>();
 	}
 
 	static Profile MakeProfile()
 	{
-		var p = new Profile { level = 3, nickname = "ann", joined = new DateTime(2026, 1, 2, 3, 4, 5, DateTimeKind.Utc), scores = new[] { 1, 2 } };
+		var p = new Profile { level = 3, nickname = "ann", joined = new DateTime(2026, 1, 2, 3, 4, 5, DateTimeKind.Utc), scores = new[] { 1, 2 }, note = "vip" };
 		p.items.GetOrCreate(7).count = 5;
 		p.named.GetOrCreate("gold").count = 40;
 		return p;
@@ -40,12 +42,14 @@ public class RecordTests
 		Assert.Equal(new object[] { 3, "ann", new DateTime(2026, 1, 2, 3, 4, 5, DateTimeKind.Utc), 5, 40 },
 			new object[] { copy.level, copy.nickname, copy.joined, copy.items[7].count, copy.named["gold"].count });
 		Assert.Equal(new[] { 1, 2 }, copy.scores);
+		Assert.Equal("vip", copy.note);
 
 		var incoming = MakeProfile();
 		incoming.level = 1;
 		incoming.nickname = "bob";
 		incoming.items[7].count = 99;
 		incoming.items.GetOrCreate(8).count = 1;
+		incoming.items[8].MarkDirty();
 		copy.SetMergeStrategy("level", v => (int)v > copy.level);
 		copy.items.SetItemMergeStrategy((key, oldValue, newValue) => oldValue == null);
 		copy.Merge(incoming.Dump());
@@ -54,6 +58,10 @@ public class RecordTests
 		Assert.Equal("bob", copy.nickname);
 		Assert.Equal(5, copy.items[7].count);
 		Assert.Equal(1, copy.items[8].count);
+		Assert.Equal(incoming.items[8].Revision, copy.items[8].Revision);
+		// Numbers read from JSON are Int64.
+		copy.LoadOverwrite(new Dictionary<string, object> { { "day", 5L } });
+		Assert.Equal(DayOfWeek.Friday, copy.day);
 		Assert.Throws<InvalidOperationException>(() => copy.SetMergeStrategy("missing", v => true));
 	}
 
