@@ -11,6 +11,7 @@ public class BGMPlayer : MonoBehaviour
     string lastBGMName_;
     float lastVolume_;
     AudioSource playingAudioSource_;
+    Coroutine fadeIn_;
 
     public static System.Func<bool> playPredicate = null;
 
@@ -109,11 +110,12 @@ public class BGMPlayer : MonoBehaviour
 
         if (this.playingAudioSource_ != null) {
             var oldAudioSource = this.playingAudioSource_;
+            this.StopCoroutine(this.fadeIn_);
             this.StartCoroutine(this.Fade(oldAudioSource, 0, this.crossFadeTime, () => {
                 this.PoolAudioSource(oldAudioSource);
             }));
         }
-        this.StartCoroutine(this.Fade(source, volume, this.crossFadeTime, null));
+        this.fadeIn_ = this.StartCoroutine(this.Fade(source, volume, this.crossFadeTime, null));
         this.playingAudioSource_ = source;
     }
 

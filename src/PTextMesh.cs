@@ -127,7 +127,7 @@ public class PTextMesh : EditingComponent
 		mesh_.hideFlags = HideFlags.HideAndDontSave;
 		mainTexId_ = Shader.PropertyToID("_MainTex");
 
-		BindTextureRebuild(dynamicFont);
+		OnDynamicFontChanged();
 		MarkAsDirty();
 	}
     

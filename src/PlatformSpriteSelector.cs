@@ -11,6 +11,6 @@ public class PlatformSpriteSelector : MonoBehaviour
 	void Awake()
 	{
 		cRenderer_ = GetComponent<SpriteRenderer>();
-		cRenderer_.sprite = android;
+		cRenderer_.sprite = Application.platform == RuntimePlatform.IPhonePlayer ? ios : android;
 	}
 }

@@ -175,6 +175,7 @@ public sealed class ProfileSpriteManager : MonoBehaviour {
   private Sprite AddTexture(string atlasGroup, string url, Texture2D tex) {
     Sprite f = null;
     if (generatedSprites_.TryGetValue(url, out f)) {
+      Destroy(tex);
       return f;
     }
 

@@ -9,6 +9,7 @@ public class RendererCutoff : RendererHelper
 	int cutOffId_;
 	int cutOffTexId_;
 	float oldCutoff_;
+	Texture2D oldCutoffTex_;
 
 	protected override void OnInitProperty()
 	{
@@ -18,8 +19,8 @@ public class RendererCutoff : RendererHelper
 
 	protected override bool IsInvalidated()
 	{
-		// Cutoff parameter is not changed
-		if (oldCutoff_ == cutoff)
+		// Cutoff parameters are not changed
+		if (oldCutoff_ == cutoff && oldCutoffTex_ == cutoffTex)
 		{
 			return false;
 		}
@@ -31,5 +32,6 @@ public class RendererCutoff : RendererHelper
 		prop.SetFloat(cutOffId_, cutoff);
 		prop.SetTexture(cutOffTexId_, cutoffTex);
 		oldCutoff_ = cutoff;
+		oldCutoffTex_ = cutoffTex;
 	}
 }

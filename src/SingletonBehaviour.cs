@@ -31,6 +31,9 @@ public abstract class SingletonBehaviour<T> : MonoBehaviour
 
 	private void OnDestroy()
     {
+		if (SingletonBehaviour<T>.instance_ != this) {
+			return;
+		}
 		SingletonBehaviour<T>.instance_ = null;
 		OnFinalize();
 	}

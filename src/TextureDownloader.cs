@@ -9,7 +9,7 @@ public sealed class TextureDownloader : MonoBehaviour {
   }
 
   private IEnumerator Download(string url, int width, int height, Action<Texture2D> onSuccess, Action onFailure) {
-    WWW www = new WWW(url);
+    using WWW www = new WWW(url);
     yield return www;
 
     Texture2D texture = www.error == null ? www.texture : null;

@@ -171,7 +171,7 @@ public sealed class Logger : MonoBehaviour {
 		}
 
 		// check server
-		var healthCheck = CreateRequest("/health", null);
+		using var healthCheck = CreateRequest("/health", null);
 		yield return healthCheck;
 		if (healthCheck.error != null)
 		{
@@ -192,7 +192,7 @@ public sealed class Logger : MonoBehaviour {
 		}
 
 		// upload
-		WWW uploadReq = CreateRequest("/upload",
+		using WWW uploadReq = CreateRequest("/upload",
 		new Dictionary<string, object> {
 			{"logs", compressed}
 		});

@@ -60,7 +60,7 @@ namespace RemoteLogger
 
 		private void Worker_InsertLog()
 		{
-			while (!this.stopInsertLogWorker_) {
+			while (!this.stopInsertLogWorker_ || this.insertLogQueue_.Count > 0) {
 				Thread.Sleep(100);
 				lock(this.insertLogQueue_) {
 					if (this.insertLogQueue_.Count <= 0) {

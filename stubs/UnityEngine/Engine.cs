@@ -45,7 +45,7 @@ namespace UnityEngine
 				{
 					Stop(co);
 				}
-				else if (co.startFrame_ != Time.frameCount && !(co.waitFor_ is Coroutine inner && !inner.done_))
+				else if (!co.done_ && co.startFrame_ != Time.frameCount && !(co.waitFor_ is Coroutine inner && !inner.done_))
 				{
 					Advance(co);
 				}
@@ -128,7 +128,7 @@ namespace UnityEngine
 			}
 		}
 
-		static void Stop(Coroutine co)
+		internal static void Stop(Coroutine co)
 		{
 			co.done_ = true;
 			coroutines_.Remove(co);

@@ -383,6 +383,11 @@ namespace UnityEngine
 		{
 			return Engine.StartCoroutine(this, routine);
 		}
+
+		public void StopCoroutine(Coroutine routine)
+		{
+			Engine.Stop(routine);
+		}
 	}
 
 	public class YieldInstruction

@@ -8,6 +8,7 @@ namespace UnityEngine
 {
 	public enum RuntimePlatform
 	{
+		IPhonePlayer = 8,
 		LinuxPlayer = 13,
 		WebGLPlayer = 17
 	}

@@ -9,7 +9,7 @@ using System.Text;
 
 namespace UnityEngine
 {
-	public sealed class WWW
+	public sealed class WWW : IDisposable
 	{
 		static readonly HttpClient client_ = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 
@@ -38,6 +38,11 @@ namespace UnityEngine
 				bytes = new byte[0];
 				error = e.GetBaseException().Message;
 			}
+		}
+
+		// The response is read in the constructor; nothing is left to release.
+		public void Dispose()
+		{
 		}
 
 		public string error { get; private set; }

@@ -42,7 +42,7 @@ public class LifetimeTests : SceneTest
 		Assert.Equal(new[] { 1, 0 }, new[] { manager.inits, second.inits });
 		Object.Destroy(second.gameObject);
 		Object.Destroy(manager.gameObject);
-		Assert.Equal(2, GameManager.finalized);
+		Assert.Equal(1, GameManager.finalized);
 		Assert.Null(GameManager.instance);
 	}
 
