@@ -257,7 +257,7 @@ public class InputInterface
         int offsetUpdateCnt = 10;
         playingStartUpdateCnt_ = updateCnt_ + offsetUpdateCnt;
 
-        curPlayingVirtialInputIdx_ = 0;
+        curPlayingVirtualInputIdx_ = 0;
         playingVirtualInputList_ = inputList;
 
         isPlayingInput = true;
@@ -323,7 +323,7 @@ public class InputInterface
     //读取数据文件，回放虚拟输入
     static int playingStartUpdateCnt_ = 0;
     //curPlayingVirtualInput_
-    static int curPlayingVirtialInputIdx_ = 0;
+    static int curPlayingVirtualInputIdx_ = 0;
     //则表示读取的数据里面，有需要进行回放的
     static List<VirtualInputKeyframe> playingVirtualInputList_ = new List<VirtualInputKeyframe>();
     static Action onPlayEnd_ = null;
@@ -335,13 +335,13 @@ public class InputInterface
             return null;
 
         int curIdx = updateCnt_ - playingStartUpdateCnt_;
-        if (curPlayingVirtialInputIdx_ == playingVirtualInputList_.Count)
+        if (curPlayingVirtualInputIdx_ == playingVirtualInputList_.Count)
         {
             //表示需要把值 清0
-            curPlayingVirtialInputIdx_++;
+            curPlayingVirtualInputIdx_++;
             return new VirtualInput().ClearInputForLast();
         }
-        else if (curPlayingVirtialInputIdx_ > playingVirtualInputList_.Count)
+        else if (curPlayingVirtualInputIdx_ > playingVirtualInputList_.Count)
         {
             //当前找不到需要更新的内容了。
             //说明虚拟输入到达末尾
@@ -355,11 +355,11 @@ public class InputInterface
             return null;
         }
 
-        VirtualInputKeyframe curVirtualInput = playingVirtualInputList_[curPlayingVirtialInputIdx_];
+        VirtualInputKeyframe curVirtualInput = playingVirtualInputList_[curPlayingVirtualInputIdx_];
         if (curVirtualInput.updateCnt <= curIdx)
         {
             //表示需要加载当前的输入
-            curPlayingVirtialInputIdx_++;
+            curPlayingVirtualInputIdx_++;
             return curVirtualInput.vinput;
         }
         return null;
@@ -572,7 +572,7 @@ public class InputInterface
         cheatString = string.Empty;
     }
     //由在每个Update时获取输入，然后记录 和 上一帧输的差异性
-    static void _RecodeChangedInput()
+    static void _RecordChangedInput()
     {
         VirtualInput newVirtualInput = new VirtualInput();
         bool hasAnyNewInput = false;
@@ -740,7 +740,7 @@ public class InputInterface
         if (isRecordingInput)
         {
             //这个函数，就是数据记录的核心
-            _RecodeChangedInput();
+            _RecordChangedInput();
         }
 
         acceleration = Input.acceleration;

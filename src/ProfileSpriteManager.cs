@@ -158,8 +158,8 @@ public sealed class ProfileSpriteManager : MonoBehaviour {
     }
 
     texDownloader_.DownloadTexture(url, new Vector2(width, height), tex => {
-      Sprite ff = AddTexture(atlasGroup, url, tex);
-      if (ff == null) {
+      Sprite addedSprite = AddTexture(atlasGroup, url, tex);
+      if (addedSprite == null) {
         if (onFailure != null) {
           onFailure();
         }
@@ -167,16 +167,16 @@ public sealed class ProfileSpriteManager : MonoBehaviour {
       }
 
       if (onSuccess != null) {
-        onSuccess(ff);
+        onSuccess(addedSprite);
       }
     }, onFailure);
   }
 
   private Sprite AddTexture(string atlasGroup, string url, Texture2D tex) {
-    Sprite f = null;
-    if (generatedSprites_.TryGetValue(url, out f)) {
+    Sprite cachedSprite = null;
+    if (generatedSprites_.TryGetValue(url, out cachedSprite)) {
       Destroy(tex);
-      return f;
+      return cachedSprite;
     }
 
     int w = tex.width;

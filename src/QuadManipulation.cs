@@ -36,12 +36,12 @@ public static class QuadManipulation
 		addedVertices_.Clear();
 		for (var i = 0; i < vertices.Count; i++)
 		{
-			var uv = vertices[i];
+			var vertex = vertices[i];
 			var welded = false;
 			for (var j = 0; j < addedVertices_.Count; j++)
 			{
 				var added = addedVertices_[j];
-				if ((added - uv).sqrMagnitude < error)
+				if ((added - vertex).sqrMagnitude < error)
 				{
 					welded = true;
 					vertices[i] = added;
@@ -54,7 +54,7 @@ public static class QuadManipulation
 				continue;
 			}
 
-			addedVertices_.Add(uv);
+			addedVertices_.Add(vertex);
 		}
 	}
 	public static void FillFaces(ScalableOffset texOffset, ScalableOffset meshSize, Vector2 tileSize, ref List<Vector3> vertices, ref List<Vector2> uvs, ref List<int> triangles)
@@ -78,8 +78,8 @@ public static class QuadManipulation
 			if (th * (row + 1) > height)
 			{
 				th = height - th * row;
-				var fhc = th / tileSize.y;
-				uv2.y = uv.y - (uv.y - uv2.y) * fhc;
+				var heightRatio = th / tileSize.y;
+				uv2.y = uv.y - (uv.y - uv2.y) * heightRatio;
 				uv4.y = uv2.y;
 			}
 
@@ -96,8 +96,8 @@ public static class QuadManipulation
 				if (tw * (col + 1) > width)
 				{
 					tw = width - tw * col;
-					var fwc = tw / tileSize.x;
-					uv3.x = uv.x + (uv3.x - uv.x) * fwc;
+					var widthRatio = tw / tileSize.x;
+					uv3.x = uv.x + (uv3.x - uv.x) * widthRatio;
 					uv4.x = uv3.x;
 				}
 

@@ -5,7 +5,7 @@ using System.Reflection;
 
 // Data holder, with support of efficient incremental updates.
 
-// For something more complex, consider RecordCollection<,}.
+// For something more complex, consider RecordCollection<,>.
 
 public abstract class Record : RecordBase
 {
@@ -135,9 +135,9 @@ public abstract class Record : RecordBase
             FieldInfo field = propertyFields_[i];
 
             string propertyName = field.Name;
-            object newString = Serialize(field.FieldType, field.GetValue(this));
+            object newValue = Serialize(field.FieldType, field.GetValue(this));
 
-            result.Add(propertyName, newString);
+            result.Add(propertyName, newValue);
         }
     }
 

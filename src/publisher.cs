@@ -2,14 +2,14 @@ using System;
 
 public class PublisherBase {
   private Action<string> onChange_;
-  private Action onChange2_;
+  private Action onChangeWithoutSource_;
 
   public void AddChangeListener(Action onChange) {
-    onChange2_ += onChange;
+    onChangeWithoutSource_ += onChange;
   }
 
   public void RemoveChangeListener(Action onChange) {
-    onChange2_ -= onChange;
+    onChangeWithoutSource_ -= onChange;
   }
 
   public void AddChangeListener(Action<string> onChange) {
@@ -22,15 +22,15 @@ public class PublisherBase {
 
   public void ClearAllListeners() {
     onChange_ = null;
-    onChange2_ = null;
+    onChangeWithoutSource_ = null;
   }
 
   public void NotifyChange(string source= null) {
     if (onChange_ != null) {
       onChange_(source);
     }
-    if (onChange2_ != null) {
-      onChange2_();
+    if (onChangeWithoutSource_ != null) {
+      onChangeWithoutSource_();
     }
   }
 }
