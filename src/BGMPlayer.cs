@@ -33,7 +33,7 @@ public class BGMPlayer : MonoBehaviour
 
     private void Init()
     {
-        this.soundCollection = (SoundCollection)UnityEngine.Object.Instantiate(this.soundCollection);
+        this.soundCollection = UnityEngine.Object.Instantiate(this.soundCollection);
         GameObject.DontDestroyOnLoad(soundCollection.gameObject);
         var nPool = 2;
         for (int i = 0; i < nPool; ++i) {

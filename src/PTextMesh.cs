@@ -252,7 +252,7 @@ public class PTextMesh : EditingComponent
 		var mesh = mesh_;
 		
 		UnbindTextureRebuild();
-		var result = generator_.Generate(mesh, text, characterSize_, charBottomMargin, lineSpacing, alignment, anchorX, anchorY, dynamicFont, color, effectType, (Color32)effectColor, iconTileSize);
+		var result = generator_.Generate(mesh, text, characterSize_, charBottomMargin, lineSpacing, alignment, anchorX, anchorY, dynamicFont, color, effectType, effectColor, iconTileSize);
 		BindTextureRebuild(Font);
 
 		// Because meshFilter_ is removed when Mesh's Texture was removed

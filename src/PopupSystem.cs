@@ -189,7 +189,7 @@ public class PopupSystem : MonoBehaviour {
   private void DecoratePopup(LayerComponent oldTop, PopupBase popup) {
     float planeDistance = baseDistance;
     if (oldTop != null) {
-      planeDistance = oldTop.GetComponent<Canvas>().planeDistance - (float)oldTop.GetSize();
+      planeDistance = oldTop.GetComponent<Canvas>().planeDistance - oldTop.GetSize();
     }
 
     popup.SetPanelPosition(panelAnchoredPosition_);

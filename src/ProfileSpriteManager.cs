@@ -179,9 +179,6 @@ public sealed class ProfileSpriteManager : MonoBehaviour {
       return cachedSprite;
     }
 
-    int w = tex.width;
-    int h = tex.height;
-
     TextureAtlas atlas = null;
     atlases_.TryGetValue(atlasGroup, out atlas);
     if (atlas == null) {

@@ -35,9 +35,7 @@ public abstract class SafeValue<T> : Record
 
 	private T GetValue()
 	{
-		byte[] bytes = null;
-
-		bytes = AES.Decrypt(value_aes_, key_aes_);
+		byte[] bytes = AES.Decrypt(value_aes_, key_aes_);
 
 		return ToValue(bytes);
 	}

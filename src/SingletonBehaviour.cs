@@ -25,7 +25,7 @@ public abstract class SingletonBehaviour<T> : MonoBehaviour
 			return;
 		}
 
-		var temp = SingletonBehaviour<T>.instance;
+		_ = SingletonBehaviour<T>.instance;
 		Init();
 	}
 

@@ -70,7 +70,7 @@ public sealed class SoundPlayer : MonoBehaviour
     void Awake()
     {
         SoundPlayer.instance = this;
-        this.soundCollection = (SoundCollection)Instantiate(this.soundCollection);
+        this.soundCollection = Instantiate(this.soundCollection);
         this.players_ = new GameObject[this.playerCount];
         for (int idx = 0; idx < this.players_.Length; ++idx) {
             var player = new GameObject();

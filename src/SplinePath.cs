@@ -89,7 +89,7 @@ public class SplinePath : TestBehaviour {
 			point3 = this.points_[idx+3];
 
 			for (var s=0;s<(SplinePath.segments);++s) {
-				var t = (float)s / (float)SplinePath.segments;
+				var t = (float)s / SplinePath.segments;
 				var t2 = t * t;
 				var t3 = t2 * t;
 				// catmullrom
@@ -155,7 +155,7 @@ public class SplinePath : TestBehaviour {
 	public float ComputeProgressOf(int pointIndex)
 	{
 		int segmentIndex = pointIndex * SplinePath.segments;
-		float d = -0f;
+		float d = 0f;
 		for (int i = 0; i <= segmentIndex && i < this.distances_.Count; ++i) {
 			d += this.distances_[i];
 		}
